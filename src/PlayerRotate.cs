@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class PlayerRotate : MonoBehaviour
+{
+    Vector3 lastPos;
+    Vector3 movement;
+    Transform leanPivot, player;
+    float moveAmount;
+    PlayerMove playerMove;
+
+    void Awake()
+    {
+        player = transform.parent.parent;
+        leanPivot = transform.GetChild(0);
+        playerMove = GetComponentInParent<PlayerMove>();
+        lastPos = player.position;
+    }
+
+    void Update()
+    {
+        if (GAMEMANAGER.access.player.alive)
+        {
+            movement = player.position - lastPos;
+            moveAmount = movement.magnitude;
+            // Turn only when this frame's movement passes a small threshold, so LookRotation never
+            // gets a near-zero vector.
+            if (moveAmount > 0.1f * Time.deltaTime)
+                player.localRotation = Quaternion.Lerp(player.localRotation, Quaternion.LookRotation(movement, Vector3.up), 20 * Time.deltaTime);
+            // The forward lean scales with the distance moved relative to maxSpeed.
+            leanPivot.localEulerAngles = Vector3.right * (moveAmount * 20 * Time.deltaTime / playerMove.maxSpeed);
+            lastPos = player.position;
+        }
+    }
+}
