@@ -135,6 +135,7 @@ public class GAMEMANAGER : MonoBehaviour
         }
         state = GameState.GameOver;
         ShowMenu(UIGameOver);
+        SetMusic(gameoverMusic);
     }
 
     public void TimesUp()
