@@ -111,6 +111,7 @@ public class CarrotScript : MonoBehaviour, IShootable
         // Target half the player offset in the opposite direction, which moves straight away from
         // the player.
         agent.SetDestination(transform.position - dir * 0.5f);
+        CarrotState = AvoidingPlayer;
         SetJump();
     }
 
