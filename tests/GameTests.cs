@@ -1,4 +1,5 @@
 // The game's jobs, run through the scene of example/ and its typed commands.
+using FormattableString = System.FormattableString;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -20,11 +21,13 @@ public class GameTests
     static T[] All<T>() where T : class => Object.FindObjectsOfType<T>();
     static string Field(string status, string name) => Regex.Match(status, name + "=(\\S*)").Groups[1].Value;
 
+    /// <summary>Holds the move or aim stick toward a direction on the ground.</summary>
+    static void Hold(string stick, Vector3 d) => Game.Run(FormattableString.Invariant($"{stick} {d.x:F3} {d.z:F3}"));
+
     /// <summary>Aims at a point on the ground for one shot, then lets go.</summary>
     static void ShootAt(Vector3 at)
     {
-        var d = at - Player.position;
-        Game.Run($"aim {d.x:F3} {d.z:F3}".Replace(',', '.'));
+        Hold("aim", at - Player.position);
         Game.Run("wait 0.05");
         Game.Run("aim 0 0");
     }
@@ -100,14 +103,14 @@ public class GameTests
             var d = carrot.transform.position - Player.position;
             if (d.magnitude < 6)
                 ShootAt(carrot.transform.position);
-            Game.Run($"move {d.normalized.x:F3} {d.normalized.z:F3}".Replace(',', '.'));
+            Hold("move", d.normalized);
             Game.Run("wait 0.1");
         }
         Assert.False(agent.enabled);
         for (int i = 0; i < 50 && ScoreScript.score == 0; i++)
         {
             var d = carrot.transform.position - Player.position;
-            Game.Run($"move {d.normalized.x:F3} {d.normalized.z:F3}".Replace(',', '.'));
+            Hold("move", d.normalized);
             Game.Run("wait 0.05");
         }
         Assert.Equal(1, ScoreScript.score);
