@@ -15,6 +15,7 @@ namespace UnityEngine
 
         internal Vector3 Min(Vector3 shift = default) => transform.position + shift + center - size / 2;
         internal Vector3 Max(Vector3 shift = default) => transform.position + shift + center + size / 2;
+        internal bool Overlaps(Collider other, Vector3 shift = default) => Physics.Overlap(Min(shift), Max(shift), other.Min(), other.Max());
     }
 
     public class CapsuleCollider : Collider
@@ -85,7 +86,7 @@ namespace UnityEngine
 
         /// <summary>Whether a collider of this body, moved by shift, overlaps a non-trigger collider of another object.</summary>
         bool Hits(Vector3 shift) => GetComponentsInChildren<Collider>().Any(a => a.enabled && Physics.Colliders(-1).Any(b => !b.isTrigger
-            && b.transform.root != transform.root && Physics.Overlap(a.Min(shift), a.Max(shift), b.Min(), b.Max())));
+            && b.transform.root != transform.root && a.Overlaps(b, shift)));
     }
 
     public struct LayerMask
@@ -185,8 +186,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if ((a.isTrigger || b.isTrigger) && a.transform.root != b.transform.root
-                        && Overlap(a.Min(), a.Max(), b.Min(), b.Max()))
+                    if ((a.isTrigger || b.isTrigger) && a.transform.root != b.transform.root && a.Overlaps(b))
                     {
                         foreach (var c in a.gameObject.components.ToArray())
                             Engine.Send(c, "OnTriggerStay", b);
