@@ -156,6 +156,7 @@ public static class Game
                 break;
             case "restart" when words.Length == 1:
                 manager.Restart();
+                Engine.Step(Frame);
                 break;
             case "pause" when words.Length == 1:
                 input.Press("Pause");
@@ -170,7 +171,7 @@ public static class Game
                 input.SetAxis("ShootDirVertical", z);
                 break;
             case "wait" when words.Length == 2 && Number(words[1], out x):
-                for (int i = 0; i < Math.Round(x / Frame) && !Engine.quitRequested; i++)
+                for (int i = 0; i < Math.Round(x / Frame); i++)
                     Engine.Step(Frame);
                 break;
             default:
@@ -194,13 +195,15 @@ public static class Game
     static string Spots<T>() where T : Component => string.Concat(UnityEngine.Object.FindObjectsOfType<T>()
         .Select(c => string.Format(Invariant, "({0:F1},{1:F1})", c.transform.position.x, c.transform.position.z)));
 
-    /// <summary>The scene's round timer: after 60 s of game time in Playing, the round is over.</summary>
+    /// <summary>The scene's round timer: after 60 s of game time in Playing, the round is over; the menu sets it back.</summary>
     class RoundClock : MonoBehaviour
     {
         double played;
 
         void Update()
         {
+            if (GAMEMANAGER.access.state == GAMEMANAGER.GameState.Menu)
+                played = 0;
             if (GAMEMANAGER.access.state != GAMEMANAGER.GameState.Playing)
                 return;
             played += Time.deltaTime;

@@ -1,10 +1,9 @@
 // The start: loads the scene (an optional first argument seeds Random), then runs one typed command
-// a line and prints the status line after each, until the input ends or the game quits.
+// a line and prints the status line after each, until the input ends.
 using System;
-using UnityEngine;
 
 Game.Load(args.Length > 0 ? int.Parse(args[0]) : Environment.TickCount);
 Console.WriteLine(Game.Status());
 string line;
-while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+while ((line = Console.ReadLine()) != null)
     Console.WriteLine(Game.Run(line));

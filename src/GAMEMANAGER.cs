@@ -30,6 +30,7 @@ public class GAMEMANAGER : MonoBehaviour
         if (access != null && access != this)
         {
             Destroy(gameObject);
+            return;
         }
         access = this;
         // Kept across scene loads.
@@ -82,7 +83,6 @@ public class GAMEMANAGER : MonoBehaviour
 
     public void Restart()
     {
-        Application.Quit();
         MainMenu();
     }
 

@@ -37,7 +37,9 @@ public class GameTests
     {
         var status = Game.Status();
         Assert.Contains("state=Menu panel=UIMainMenu music=menu", status);
+        new GameObject("GAMEMANAGER").AddComponent<GAMEMANAGER>();
         Assert.Equal(Field(status, "carrots"), Field(Game.Run("wait 2"), "carrots"));
+        Assert.Same(Game.manager, GAMEMANAGER.access);
         Assert.Contains("state=Playing panel=UIPlaying music=game", Game.Run("start"));
         Assert.Contains("state=Paused", Game.Run("pause"));
         Assert.Contains("state=Playing", Game.Run("pause"));
@@ -152,11 +154,13 @@ public class GameTests
     }
 
     [Fact]
-    public void RestartEndsTheProgram()
+    public void RestartGoesBackToTheMenuForANewRound()
     {
         Game.Run("start");
-        Assert.Contains("state=Menu", Game.Run("restart"));
-        Assert.True(Engine.quitRequested);
+        Game.Run("wait 60");
+        Assert.Contains("state=Menu panel=UIMainMenu music=menu", Game.Run("restart"));
+        Game.Run("start");
+        Assert.Contains("state=Playing", Game.Run("wait 1"));
     }
 
     [Fact]

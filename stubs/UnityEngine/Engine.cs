@@ -16,9 +16,6 @@ namespace UnityEngine
         static readonly List<(MonoBehaviour owner, IEnumerator routine, float at)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
-        /// <summary>Set by Application.Quit: the host ends after this frame.</summary>
-        public static bool quitRequested;
-
         public static void Reset()
         {
             foreach (var go in objects.ToArray())
@@ -28,7 +25,6 @@ namespace UnityEngine
             Time.time = Time.deltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
-            quitRequested = false;
         }
 
         /// <summary>One frame: time, Awake then Start, physics, Update, coroutines, LateUpdate, then Destroy.</summary>
@@ -41,7 +37,7 @@ namespace UnityEngine
                 if (!c.awoken)
                     Awake(c);
             foreach (var c in Live())
-                if (c is Behaviour b && b.enabled && !c.started)
+                if (c is Behaviour b && b.enabled && !c.started && !doomed.Contains(c.gameObject))
                 {
                     c.started = true;
                     Send(c, "Start");

@@ -96,12 +96,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
     }
-
-    public static class Application
-    {
-        /// <summary>Asks the host to end after this frame.</summary>
-        public static void Quit() => Engine.quitRequested = true;
-    }
 }
 
 namespace UnityEngine.UI
