@@ -145,6 +145,7 @@ public class CarrotScript : MonoBehaviour, IShootable
     {
         chrono = chrono2 = 0;
         CarrotState = Stunned;
+        graphics.DOKill();
         agent.enabled = false;
         rb.isKinematic = false;
         // Push away from the bullet at its position so the body tumbles. The agent must be off and
@@ -207,6 +208,7 @@ public class CarrotScript : MonoBehaviour, IShootable
     void Respawn()
     {
         transform.position = new Vector3(Random.Range(-20f, 20f), 2, Random.Range(-20f, 20f));
+        EndStun();
         SelectNewDestination();
     }
 }

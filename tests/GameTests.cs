@@ -117,6 +117,7 @@ public class GameTests
         }
         Assert.Equal(1, ScoreScript.score);
         Assert.True(agent.enabled);
+        Assert.True(carrot.GetComponent<Rigidbody>().isKinematic);
     }
 
     [Fact]
