@@ -211,6 +211,7 @@ public class EnemyMovement : MonoBehaviour, IShootable
             howManyLasering--;
         if (imRunning)
             howManyRunning--;
+        imLasering = imRunning = false;
         // Destruction is deferred to the next Update through Dying.
         EnemyState = Dying;
         ScreenShake.access.AddShake(1f);

@@ -59,6 +59,7 @@ public class PlayerMove : MonoBehaviour
         if (!moving && inputMove.sqrMagnitude > 0)
         {
             moving = true;
+            rabbit.DOKill();
             Jump();
         }else
         if(moving && inputMove == Vector3.zero)

@@ -26,8 +26,8 @@ public class PlayerRotate : MonoBehaviour
             // gets a near-zero vector.
             if (moveAmount > 0.1f * Time.deltaTime)
                 player.localRotation = Quaternion.Lerp(player.localRotation, Quaternion.LookRotation(movement, Vector3.up), 20 * Time.deltaTime);
-            // The forward lean scales with the distance moved relative to maxSpeed.
-            leanPivot.localEulerAngles = Vector3.right * (moveAmount * 20 * Time.deltaTime / playerMove.maxSpeed);
+            // The forward lean scales with the speed relative to maxSpeed, 20 degrees at full speed.
+            leanPivot.localEulerAngles = Vector3.right * (moveAmount * 20 / Time.unscaledDeltaTime / playerMove.maxSpeed);
             lastPos = player.position;
         }
     }

@@ -30,6 +30,7 @@ namespace UnityEngine
         /// <summary>One frame: time, Awake then Start, physics, Update, coroutines, LateUpdate, then Destroy.</summary>
         public static void Step(float seconds)
         {
+            Time.unscaledDeltaTime = seconds;
             Time.deltaTime = seconds * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;
